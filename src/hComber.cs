@@ -68,7 +68,7 @@ namespace hComber
             // The scale factor is a whole number relative to a 240-pixel-wide screen, for example
             // 1 at 240 and 2 at 480. Widths between those round down to 1.
             conFactor = (Screen.PrimaryScreen.Bounds.Width / 240);
-            appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            appPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             InitializeComponent();
             imageListSmall.ImageSize = new System.Drawing.Size(36 * conFactor, 36 * conFactor);
 
@@ -98,7 +98,7 @@ namespace hComber
             // The key is opened writable because itmApply_Click later writes Icon values through
             // keyCurrent and its subkeys. A missing key returns null, and the next line would then
             // throw.
-            keyCurrent = Registry.LocalMachine.OpenSubKey(key, true);
+            keyCurrent = Registry.LocalMachine.OpenSubKey(key.TrimStart('\\'), true);
             string[] subKeyList = keyCurrent.GetSubKeyNames();
             Array.Sort(subKeyList);
 
@@ -268,7 +268,7 @@ namespace hComber
             itemBack.Text = "Back";
             bttnBack.SubItems.Add(itemBack);
 
-            icon = new System.Drawing.Bitmap(appPath + "\\back.png");
+            icon = new System.Drawing.Bitmap(Path.Combine(appPath, "back.png"));
             bttnBack.Tag = icon;
 
             ListViewItem.ListViewSubItem itemPath = new ListViewItem.ListViewSubItem();
@@ -297,7 +297,7 @@ namespace hComber
             if (((string)keyCurrent.GetValue("Icon") != null) && File.Exists((string)keyCurrent.GetValue("Icon")))
                 icon = new System.Drawing.Bitmap((string)keyCurrent.GetValue("Icon"));
             else
-                icon = new System.Drawing.Bitmap(appPath + "\\default.png"); 
+                icon = new System.Drawing.Bitmap(Path.Combine(appPath, "default.png")); 
             
             bttnCustomize.Tag = icon;
 
@@ -344,7 +344,7 @@ namespace hComber
             }
             else
             {                 
-                icon = new System.Drawing.Bitmap(appPath + "\\default.png");
+                icon = new System.Drawing.Bitmap(Path.Combine(appPath, "default.png"));
             }
             return icon;
         }
@@ -426,7 +426,7 @@ namespace hComber
             {
                 // The favorite and next bitmaps are loaded from the application folder each time a
                 // row is drawn.
-                iconFavorite = new System.Drawing.Bitmap(appPath + "\\favorite.png");
+                iconFavorite = new System.Drawing.Bitmap(Path.Combine(appPath, "favorite.png"));
                 attr.SetColorKey(iconFavorite.GetPixel(0, 0), iconFavorite.GetPixel(0, 0));
                 e.Graphics.DrawImage((System.Drawing.Image)iconFavorite,
                       new Rectangle(80*conFactor, e.Bounds.Top + starY, 12*conFactor, 12*conFactor), 
@@ -438,7 +438,7 @@ namespace hComber
             // A "next" arrow is drawn only on folder rows, at the right edge.
             if (e.Item.SubItems[itemType].Text == "Folder")
             {
-                iconNext = new System.Drawing.Bitmap(appPath + "\\next.png");
+                iconNext = new System.Drawing.Bitmap(Path.Combine(appPath, "next.png"));
                 attr.SetColorKey(iconNext.GetPixel(0, 0), iconNext.GetPixel(0, 0));
 
                 e.Graphics.DrawImage((System.Drawing.Image)iconNext,
