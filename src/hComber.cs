@@ -109,9 +109,6 @@ namespace hComber
                 // The Back row's type text "..." is what listView_ItemActivate matches to go up
                 // one level.
                 addBackBttn();
-                // This must run after GetSubKeyNames but before the loop, because it reads keySub
-                // as it was left by the previous listing. On the first folder entered from the
-                // root, that is the key of the last root entry.
                 addCustomizeBttn();
             }
             
@@ -303,10 +300,8 @@ namespace hComber
 
             ListViewItem.ListViewSubItem itemIcon = new ListViewItem.ListViewSubItem();
 
-            // The null check reads keySub, the key opened for the last row of the previous
-            // listing, while the existence check reads the folder's own key. The two can disagree.
-            if (((string)keySub.GetValue("Icon") != null) && File.Exists((string)keyCurrent.GetValue("Icon")))
-                itemIcon.Text = (string)keySub.GetValue("Icon");
+            if (((string)keyCurrent.GetValue("Icon") != null) && File.Exists((string)keyCurrent.GetValue("Icon")))
+                itemIcon.Text = (string)keyCurrent.GetValue("Icon");
             else
                 itemIcon.Text = "";
 
@@ -513,13 +508,11 @@ namespace hComber
             }
             else if (listView.FocusedItem.SubItems[itemType].Text == "...")
             {
-                // The registry path is parsed as a file-system path only to split off the last
-                // segment. For example, "\Security\Shell\StartInfo\Start\Games" gives
-                // Parent.FullName "\Security\Shell\StartInfo\Start".
-                di = new DirectoryInfo(strKeyCurrent);
-                strSelectedItem = di.Parent.Name;
-                strKeyCurrent = di.Parent.FullName.ToString();
-                PopulateList(di.Parent.FullName.ToString());
+                // The last segment of the registry path is split off. For example,
+                // "\Security\Shell\StartInfo\Start\Games" gives "\Security\Shell\StartInfo\Start".
+                strKeyCurrent = strKeyCurrent.Substring(0, strKeyCurrent.LastIndexOf('\\'));
+                strSelectedItem = strKeyCurrent.Substring(strKeyCurrent.LastIndexOf('\\') + 1);
+                PopulateList(strKeyCurrent);
 
             }
 
