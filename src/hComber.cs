@@ -94,7 +94,11 @@ namespace hComber
         #region Methods
         void PopulateList(string key)
         {
+            foreach (ListViewItem item in listView.Items)
+                ((System.Drawing.Bitmap)item.Tag).Dispose();
             listView.Items.Clear();
+            if (keyCurrent != null)
+                keyCurrent.Close();
             // The key is opened writable because itmApply_Click later writes Icon values through
             // keyCurrent and its subkeys. A missing key returns null, and the next line would then
             // throw.
@@ -140,6 +144,7 @@ namespace hComber
                 ListViewItem.ListViewSubItem isFavorite = new ListViewItem.ListViewSubItem();
                 isFavorite.Text = GetIsFavorite(subKeyString);
                 itemTemp.SubItems.Add(isFavorite);
+                keySub.Close();
 
                 listView.Items.Add(itemTemp);
 
@@ -427,6 +432,7 @@ namespace hComber
                       new Rectangle(80*conFactor, e.Bounds.Top + starY, 12*conFactor, 12*conFactor), 
                       0, 0, ((System.Drawing.Image)iconFavorite).Width, ((System.Drawing.Image)iconFavorite).Height,
                       System.Drawing.GraphicsUnit.Pixel, attr);
+                iconFavorite.Dispose();
                 
                }
          
@@ -440,6 +446,7 @@ namespace hComber
                       new Rectangle(e.Bounds.Right - 38*conFactor, e.Bounds.Top + 2*conFactor, 28*conFactor, 28*conFactor),
                       0, 0, ((System.Drawing.Image)iconNext).Width, ((System.Drawing.Image)iconNext).Height,
                       System.Drawing.GraphicsUnit.Pixel, attr);
+                iconNext.Dispose();
             
             }
         }
@@ -497,6 +504,7 @@ namespace hComber
                 if (pictureDialog.ShowDialog() == DialogResult.OK)
                 {
                     icon = new System.Drawing.Bitmap(pictureDialog.FileName);
+                    ((System.Drawing.Bitmap)listView.FocusedItem.Tag).Dispose();
                     listView.FocusedItem.Tag = icon;
                     // Picking an icon only updates the row in memory. The registry changes only
                     // when Apply is chosen.
@@ -543,6 +551,7 @@ namespace hComber
                     // its display text.
                     keySub = keyCurrent.OpenSubKey(listView.Items[i].Text, true);
                     keySub.SetValue("Icon", listView.Items[i].SubItems[itemIconPath].Text, RegistryValueKind.String);
+                    keySub.Close();
                 }
             }
             
