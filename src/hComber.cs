@@ -122,20 +122,20 @@ namespace hComber
                 
                 ListViewItem itemTemp = new ListViewItem(subKeyString);
 
-                ListViewItem.ListViewSubItem thumb = new ListViewItem.ListViewSubItem();
+                ListViewItem.ListViewSubItem description = new ListViewItem.ListViewSubItem();
                 // Sub-items are added in a fixed order: description, icon path, type, favorite.
                 // This matches the indices 1 to 4 in itemDescription through itemIsFavorite, and
                 // sub-item 0 is the item text (the key name).
-                thumb.Text = GetDescription(subKeyString);
-                itemTemp.SubItems.Add(thumb);
+                description.Text = GetDescription(subKeyString);
+                itemTemp.SubItems.Add(description);
 
                 // GetThumbnail opens keySub for this entry. GetIconPath and GetIsFavorite below
                 // read that same keySub, so this call must come before them.
                 itemTemp.Tag = GetThumbnail(subKeyString);
                 
-                ListViewItem.ListViewSubItem icon = new ListViewItem.ListViewSubItem();
-                icon.Text = GetIconPath(subKeyString);
-                itemTemp.SubItems.Add(icon);
+                ListViewItem.ListViewSubItem iconPath = new ListViewItem.ListViewSubItem();
+                iconPath.Text = GetIconPath(subKeyString);
+                itemTemp.SubItems.Add(iconPath);
 
                 ListViewItem.ListViewSubItem type = new ListViewItem.ListViewSubItem();
                 type.Text = GetItemType(subKeyString);
@@ -312,13 +312,13 @@ namespace hComber
 
             bttnCustomize.SubItems.Add(itemIcon);
 
-            ListViewItem.ListViewSubItem itemPath = new ListViewItem.ListViewSubItem();
-            itemPath.Text = strSelectedItem;
-            bttnCustomize.SubItems.Add(itemPath);
-
             ListViewItem.ListViewSubItem itemType = new ListViewItem.ListViewSubItem();
-            itemType.Text = "isFavoriteNO";
+            itemType.Text = strSelectedItem;
             bttnCustomize.SubItems.Add(itemType);
+
+            ListViewItem.ListViewSubItem itemIsFav = new ListViewItem.ListViewSubItem();
+            itemIsFav.Text = "isFavoriteNO";
+            bttnCustomize.SubItems.Add(itemIsFav);
 
             this.listView.Items.Add(bttnCustomize);
         }
