@@ -399,7 +399,6 @@ namespace hComber
             starY = starY + (int)sizeDescription.Height + 2;
             
             Rectangle textTypeRect = new Rectangle(locX, e.Bounds.Top + starY, (int)sizeType.Width, (int)sizeType.Height);
-            Rectangle textIsfavorite = new Rectangle(150, e.Bounds.Top + starY, (int)sizeDescription.Width, (int)sizeDescription.Height);
             
             if (!e.Item.Selected)
             {
@@ -417,9 +416,9 @@ namespace hComber
             // The icon's top-left pixel is used as the transparent colour, so each PNG should have
             // its background colour in that corner.
             attr.SetColorKey(icon.GetPixel(0, 0), icon.GetPixel(0, 0));
-            e.Graphics.DrawImage((System.Drawing.Image)icon,
+            e.Graphics.DrawImage(icon,
                   new Rectangle(4*conFactor, e.Bounds.Top+2, 28 * conFactor, 28*conFactor), 
-                  0, 0, ((System.Drawing.Image)icon).Width, ((System.Drawing.Image)icon).Height,
+                  0, 0, icon.Width, icon.Height,
                   System.Drawing.GraphicsUnit.Pixel, attr);
 
             if (e.Item.SubItems[itemIsFavorite].Text == "isFavoriteYES")
@@ -428,9 +427,9 @@ namespace hComber
                 // row is drawn.
                 iconFavorite = new System.Drawing.Bitmap(Path.Combine(appPath, "favorite.png"));
                 attr.SetColorKey(iconFavorite.GetPixel(0, 0), iconFavorite.GetPixel(0, 0));
-                e.Graphics.DrawImage((System.Drawing.Image)iconFavorite,
+                e.Graphics.DrawImage(iconFavorite,
                       new Rectangle(80*conFactor, e.Bounds.Top + starY, 12*conFactor, 12*conFactor), 
-                      0, 0, ((System.Drawing.Image)iconFavorite).Width, ((System.Drawing.Image)iconFavorite).Height,
+                      0, 0, iconFavorite.Width, iconFavorite.Height,
                       System.Drawing.GraphicsUnit.Pixel, attr);
                 iconFavorite.Dispose();
                 
@@ -442,9 +441,9 @@ namespace hComber
                 iconNext = new System.Drawing.Bitmap(Path.Combine(appPath, "next.png"));
                 attr.SetColorKey(iconNext.GetPixel(0, 0), iconNext.GetPixel(0, 0));
 
-                e.Graphics.DrawImage((System.Drawing.Image)iconNext,
+                e.Graphics.DrawImage(iconNext,
                       new Rectangle(e.Bounds.Right - 38*conFactor, e.Bounds.Top + 2*conFactor, 28*conFactor, 28*conFactor),
-                      0, 0, ((System.Drawing.Image)iconNext).Width, ((System.Drawing.Image)iconNext).Height,
+                      0, 0, iconNext.Width, iconNext.Height,
                       System.Drawing.GraphicsUnit.Pixel, attr);
                 iconNext.Dispose();
             
@@ -491,7 +490,7 @@ namespace hComber
                 // The path is built from the description sub-item, not the item text. For folders
                 // GetDescription returns the key name unchanged, so the two match; a folder whose
                 // name matched a switch case would produce a wrong key path.
-                strKeyCurrent = strKeyCurrent + "\\" +  listView.FocusedItem.SubItems[itemDescription].Text.ToString();
+                strKeyCurrent = strKeyCurrent + "\\" +  listView.FocusedItem.SubItems[itemDescription].Text;
                 PopulateList(strKeyCurrent);
             }
             else if (listView.FocusedItem.SubItems[itemType].Text == "Shortcut" || listView.FocusedItem.Text == "Customize Folder")
