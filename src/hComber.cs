@@ -56,7 +56,6 @@ namespace hComber
         private System.Drawing.Bitmap icon;
         private System.Drawing.Bitmap iconNext;
         private System.Drawing.Bitmap iconFavorite;
-        private System.IO.DirectoryInfo di;
 
         private SelectPictureDialog pictureDialog = new SelectPictureDialog();
         private ImageAttributes attr = new System.Drawing.Imaging.ImageAttributes(); 
